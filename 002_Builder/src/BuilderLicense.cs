@@ -9,9 +9,10 @@ using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography.Xml;
 using System.Xml;
 using Builder.Storage;
-using ZENVAREL.ServicesModel.ErrorHandling;
+using ZENVAREL.ErrorHandling;
 using Microsoft.Deployment.WindowsInstaller;
 using InstallerException = Microsoft.Deployment.WindowsInstaller.InstallerException;
+using LicenseException = Builder.BuilderLicenseException;
 
 
 namespace Builder

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using ZENVAREL.Shell;
 
 namespace ZENVAREL.Persistence
 {

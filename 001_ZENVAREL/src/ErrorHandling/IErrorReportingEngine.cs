@@ -1,0 +1,9 @@
+using System;
+
+namespace ZENVAREL.ErrorHandling
+{
+    public interface IErrorReportingEngine
+    {
+        void Report(Exception ex, bool bForceReportToUser = false);
+    }
+}
