@@ -417,7 +417,7 @@ namespace ZENVAREL.Persistence
             // determine the top of the list
             int ii = m_RecentFiles.FindIndex(x => !x.Pinned);
             if (ii < 0)
-                ii = 0;
+                ii = m_RecentFiles.Count;
 
             RecentFile NewFile = new RecentFile(strFilename);
             m_RecentFiles.Insert(ii, NewFile);

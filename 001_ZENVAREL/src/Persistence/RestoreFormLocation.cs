@@ -89,7 +89,7 @@ namespace ZENVAREL.Persistence
             {
                 if (m_ParentForm != null)
                 {
-                    using (var RegKey = KnownLocations.UserAppDataRegistry(false).CreateSubKey(@"FormPositions\" + Name))
+                    using (var RegKey = Storage.UserAppDataRegistry(false).CreateSubKey(@"FormPositions\" + Name))
                     {
                         // Written as DWORD so that ParentForm_Load can unbox each value straight
                         // to int.
@@ -111,7 +111,7 @@ namespace ZENVAREL.Persistence
             {
                 if (m_ParentForm != null)
                 {
-                    using (var RegKey = KnownLocations.UserAppDataRegistry(false).OpenSubKey(@"FormPositions\" + Name))
+                    using (var RegKey = Storage.UserAppDataRegistry(false).OpenSubKey(@"FormPositions\" + Name))
                     {
                         // We found a location!
                         if (RegKey != null)

@@ -34,7 +34,7 @@ namespace ZENVAREL.Persistence
         {
             // The as-cast gives null both when no section is registered under this name and when
             // one is registered with another type.
-            return ConfigurationManager.GetSection("ZENVAREL.Appplication") as ZENVARELApplicationSection;
+            return ConfigurationManager.GetSection("zenvarel-application") as ZENVARELApplicationSection;
         }
 
 		/// <summary>

@@ -102,8 +102,7 @@ namespace ZENVAREL.Shell
 			{
 				m_dtLastModified = dtModified;
                 EventHelper.Dispatch<FileWatcherEventArgs>( ModifiedTimeChanged, this, () => {
-					// The event args carry the watcher's directory, not the full file path.
-					return new FileWatcherEventArgs( m_Watcher.Path, dtModified, bPolling);
+					return new FileWatcherEventArgs( m_strFilePath, dtModified, bPolling);
 				} );
 			}
 		}
