@@ -22,11 +22,11 @@ namespace Tests
             m_Opened.Add(strPath);
         }
 
-        private static RecentFilesManager NewManager(IRecentFilesHost Host, string strKey, bool bEmpty = true)
+        private static RecentFilesManager EmptyManager(IRecentFilesHost Host, string strKey)
         {
             var Mru = new RecentFilesManager(Host, strKey);
             foreach (var File in Mru.Files.ToList())
-                if (bEmpty) Mru.RemoveFilePath(File.Path);
+                Mru.RemoveFilePath(File.Path);
             return Mru;
         }
 
@@ -150,7 +150,7 @@ namespace Tests
         [Fact]
         public void RecentFilesKeepPinnedFirstWithinTheLimitAndPersist()
         {
-            var Mru = NewManager(this, "MRU test");
+            var Mru = EmptyManager(this, "MRU test");
             foreach (var strPath in new[] { "a", "b", "c" })
                 Mru.AddFilePath(strPath);
             Assert.Equal("c,b,a", Order(Mru));
@@ -169,7 +169,7 @@ namespace Tests
             Assert.Equal("a*,c*,d*", Order(Mru));
             Mru.PinFilePath(false, "a");
             Assert.Equal("c*,d*,a", Order(Mru));
-            Assert.Equal("c*,d*,a", Order(NewManager(this, "MRU test", false)));
+            Assert.Equal("c*,d*,a", Order(new RecentFilesManager(this, "MRU test")));
 
             Mru.RemoveFilePath("d");
             Mru.AddFilePath("gone.txt");
@@ -182,7 +182,7 @@ namespace Tests
         public void RecentFilesMenusListFilesOpenThemAndEditTheList()
         {
             const string c_strLong = "/home/someone/documents/projects/very/deep/folder/report.txt";
-            var Mru = NewManager(this, "MRU menus test");
+            var Mru = EmptyManager(this, "MRU menus test");
             Mru.AddFilePath("/tmp/short.txt");
             Mru.AddFilePath(c_strLong);
 
