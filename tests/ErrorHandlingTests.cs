@@ -123,6 +123,16 @@ namespace Tests
                 Assert.Equal(10, lbErrors.Items.Count);
                 Assert.Equal("Unknown error", lbErrors.Items[0]);
             }
+
+            using (var frm = new frmShowUserError())
+            {
+                frm.Show();
+                frm.AddError("First of two errors.", "Second of two errors.");
+                var lbErrors = frm.Controls.OfType<ListBox>().Single();
+                Assert.True(lbErrors.Visible);
+                Assert.False(frm.Controls.OfType<Label>().Single().Visible);
+                Assert.Equal(new[] { "First of two errors.", "Second of two errors." }, lbErrors.Items.Cast<string>());
+            }
         }
 
         /// <summary>

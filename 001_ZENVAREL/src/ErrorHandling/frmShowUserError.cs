@@ -18,7 +18,7 @@ namespace ZENVAREL.ErrorHandling
         }
 
         /// <summary>
-        /// One call counts as one observation however many messages it carries. Null or empty
+        /// Each message counts as one observation, however many one call carries. Null or empty
         /// messages become "Unknown error". The label keeps the last message.
         /// </summary>
         public void AddError(params string[] astrMessage)
@@ -33,8 +33,8 @@ namespace ZENVAREL.ErrorHandling
                 lbErrors.Items.Add(strMessage);
             }
 
-            m_nTotalErrorsObserved++;
-            // The label and list occupy the same spot. After a second call the list replaces the
+            m_nTotalErrorsObserved += astrMessage.Length;
+            // The label and list occupy the same spot. After a second message the list replaces the
             // label.
             lblErrorMessage.Visible = (m_nTotalErrorsObserved == 1);
             lbErrors.Visible = (m_nTotalErrorsObserved > 1);
