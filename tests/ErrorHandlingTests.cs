@@ -29,19 +29,18 @@ namespace Tests
         }
 
         /// <summary>
-        /// Keeps the reports it is given and, with a server, uploads each one through WebClient,
+        /// Keeps the reports it is given and, once given a server, uploads each one through WebClient,
         /// raising its events on the thread of Owner, the form that shows the upload.
         /// </summary>
         private class Poster : IBugReportingEngine
         {
             private readonly WebClient m_Client = new WebClient();
-            private readonly Uri m_uriServer;
+            public Uri Server;
             public readonly List<ErrorReportDetails> Reports = new List<ErrorReportDetails>();
             public Control Owner;
 
-            public Poster(Uri uriServer = null)
+            public Poster()
             {
-                m_uriServer = uriServer;
                 m_Client.UploadProgressChanged += (s, e) => Owner.BeginInvoke(ProgressChanged, this, e);
                 m_Client.UploadDataCompleted += (s, e) => Owner.BeginInvoke(UploadCompleted, this, e);
             }
@@ -56,8 +55,8 @@ namespace Tests
                 Reports.Add(Report);
                 // Started from the pool, WebClient raises its events there rather than through
                 // the test thread's synchronization context.
-                if (m_uriServer != null)
-                    ThreadPool.QueueUserWorkItem(x => m_Client.UploadDataAsync(m_uriServer, new byte[] { 1, 2, 3 }));
+                if (Server != null)
+                    ThreadPool.QueueUserWorkItem(x => m_Client.UploadDataAsync(Server, new byte[] { 1, 2, 3 }));
             }
 
             public void Cancel() => m_Client.CancelAsync();
@@ -158,10 +157,10 @@ namespace Tests
             return new Uri($"http://127.0.0.1:{nPort}/report");
         }
 
-        private static (string, DialogResult) SendReport(HttpStatusCode nStatus)
+        private static (string, DialogResult) SendReport(Poster Sender, HttpStatusCode nStatus)
         {
             AppServices.Register<IWebDestinations>(new WebDestinations());
-            var Sender = new Poster(ServeOnce(nStatus));
+            Sender.Server = ServeOnce(nStatus);
             using (var frm = new frmSendReport(Sender, new ErrorReportDetails(new System.Collections.Specialized.StringCollection())))
             {
                 Sender.Owner = frm;
@@ -180,8 +179,10 @@ namespace Tests
         [Fact]
         public void BugReportFormShowsTheUploadsResult()
         {
-            Assert.Equal(("The upload succeeded.", DialogResult.OK), SendReport(HttpStatusCode.OK));
-            Assert.Equal(("Upload Failed", DialogResult.Cancel), SendReport(HttpStatusCode.InternalServerError));
+            // One engine serves the application's lifetime, so the second dialog shares the first one's.
+            var Sender = new Poster();
+            Assert.Equal(("The upload succeeded.", DialogResult.OK), SendReport(Sender, HttpStatusCode.OK));
+            Assert.Equal(("Upload Failed", DialogResult.Cancel), SendReport(Sender, HttpStatusCode.InternalServerError));
         }
     }
 }

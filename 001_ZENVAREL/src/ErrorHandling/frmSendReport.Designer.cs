@@ -102,6 +102,7 @@ namespace ZENVAREL.ErrorHandling
             this.StartPosition = System.Windows.Forms.FormStartPosition.CenterParent;
             this.Text = "Sending Error Report";
             this.Shown += new System.EventHandler(this.frmSendReport_Shown);
+            this.FormClosed += new System.Windows.Forms.FormClosedEventHandler(this.frmSendReport_FormClosed);
             this.ResumeLayout(false);
             this.PerformLayout();
         }

@@ -9,7 +9,7 @@ namespace ZENVAREL.ErrorHandling
     public partial class frmSendReport : Form
     {
         /// <summary>
-        /// Events are subscribed here and never unsubscribed in this form.
+        /// Events are subscribed here and unsubscribed when the form closes, as the engine outlives it.
         /// </summary>
         private readonly IBugReportingEngine m_ReportPoster;
         private readonly ErrorReportDetails m_Report;
@@ -108,6 +108,12 @@ namespace ZENVAREL.ErrorHandling
         private void frmSendReport_Shown(object sender, EventArgs e)
         {
             m_ReportPoster.Begin(m_Report);
+        }
+
+        private void frmSendReport_FormClosed(object sender, FormClosedEventArgs e)
+        {
+            m_ReportPoster.ProgressChanged -= ReportPoster_ProgressChanged;
+            m_ReportPoster.UploadCompleted -= ReportPoster_UploadCompleted;
         }
 
         private void llCheckForUpdates_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
