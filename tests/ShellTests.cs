@@ -63,6 +63,8 @@ namespace Tests
         {
             ClipboardExtensions.SafelySetText("copied text");
             Assert.Equal("copied text", Clipboard.GetText());
+            ClipboardExtensions.SafelySetText(null);
+            Assert.False(Clipboard.ContainsText());
             Assert.True(ClipboardExtensions.SafelyGetImage(out Image img));
             Assert.Null(img);
         }

@@ -20,7 +20,11 @@ namespace ZENVAREL.Shell
 		{
 			try
 			{
-                Clipboard.SetText(strText ?? string.Empty);
+                // Clipboard.SetText refuses empty text, so null or empty text clears the clipboard.
+                if (string.IsNullOrEmpty(strText))
+                    Clipboard.Clear();
+                else
+                    Clipboard.SetText(strText);
 			}
 			catch ( ExternalException exc )
 			{
