@@ -125,6 +125,7 @@ namespace Tests
             {
                 Key.SetValue("count", 5, RegistryValueKind.DWord);
                 Key.SetValue("name", "source");
+                Key.SetValue("home", "%HOME%/x", RegistryValueKind.ExpandString);
             }
             Assert.Equal(5, Storage.UserAppDataRegistry(false).OpenSubKey("StorageTest").GetValue("count"));
             Assert.Equal(Storage.UserAppDataRegistry(false).Name, KnownLocations.UserAppDataRegistry(false).Name);
@@ -139,6 +140,8 @@ namespace Tests
                 Assert.Equal(5, Copied.GetValue("count"));
                 Assert.Equal(RegistryValueKind.DWord, Copied.GetValueKind("count"));
                 Assert.Equal("kept", Copied.GetValue("name"));
+                Assert.Equal("%HOME%/x", Copied.GetValue("home", null, RegistryValueOptions.DoNotExpandEnvironmentNames));
+                Assert.Equal(RegistryValueKind.ExpandString, Copied.GetValueKind("home"));
             }
 
             Assert.Null(Storage.MachineAppDataRegistry(false));

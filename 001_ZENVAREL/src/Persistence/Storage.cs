@@ -137,7 +137,8 @@ namespace ZENVAREL.Persistence
                      // nothing and returns false.
                      if ( rkNewSub.GetValue( valName ) == null )
                      {
-                        object objValue = rkOldSub.GetValue( valName );
+                        // ExpandString values are copied as written, unexpanded, as their kind says.
+                        object objValue = rkOldSub.GetValue( valName, null, RegistryValueOptions.DoNotExpandEnvironmentNames );
                         // The value kind is carried over so that, for example, a DWORD stays a
                         // DWORD instead of being inferred from the object type.
                         var regValueKind = rkOldSub.GetValueKind( valName );
