@@ -212,6 +212,9 @@ namespace Tests
                 }
 
                 const string c_strShown = "/home/someone/documents/p.../report.txt|/tmp/short.txt|-";
+                // The shlwapi stand-in counts UTF-8 bytes and cuts neither the middle nor a long name inside a character.
+                Assert.Equal("/a/ééé.../x.txt", new RecentFile("/a/" + new string('é', 20) + "/x.txt").GetDisplayName(20));
+                Assert.Equal("/報告...", new RecentFile("/x/報告書報告書.txt").GetDisplayName(12));
                 Assert.Equal("Open|-|" + c_strShown + "|Exit", MenuText(File));
                 Assert.Equal(c_strShown + "|Edit...", MenuText(Split));
                 Assert.Equal(c_strShown + "|Edit...|-|Other", MenuText(Split2));

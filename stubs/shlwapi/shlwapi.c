@@ -6,8 +6,17 @@
  * cchMax counts the terminating NUL. A path that fits is copied whole; a longer one keeps
  * its start and its file name, with "..." in place of the middle; a file name that is
  * itself too long keeps its start followed by "...".
+ * Mono hands the path over as UTF-8: lengths count bytes, and no cut falls inside a character.
  */
 #include <string.h>
+
+/* Backs nLength off to the start of the UTF-8 character it would cut, if any. */
+static size_t CharacterBoundary(const char *psz, size_t nLength)
+{
+	while (nLength > 0 && ((unsigned char)psz[nLength] & 0xC0) == 0x80)
+		--nLength;
+	return nLength;
+}
 
 int PathCompactPathEx(char *pszOut, const char *pszPath, unsigned int cchMax, unsigned int dwFlags)
 {
@@ -35,15 +44,16 @@ int PathCompactPathEx(char *pszOut, const char *pszPath, unsigned int cchMax, un
 
 	if (nName + 3 <= nMax)
 	{
-		size_t nKeep = nMax - 3 - nName;
+		size_t nKeep = CharacterBoundary(pszPath, nMax - 3 - nName);
 		memcpy(pszOut, pszPath, nKeep);
 		memcpy(pszOut + nKeep, "...", 3);
 		memcpy(pszOut + nKeep + 3, pszName, nName + 1);
 	}
 	else if (nMax >= 3)
 	{
-		memcpy(pszOut, pszName, nMax - 3);
-		memcpy(pszOut + nMax - 3, "...", 4);
+		size_t nKeep = CharacterBoundary(pszName, nMax - 3);
+		memcpy(pszOut, pszName, nKeep);
+		memcpy(pszOut + nKeep, "...", 4);
 	}
 	else
 	{
