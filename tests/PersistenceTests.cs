@@ -179,6 +179,10 @@ namespace Tests
             Assert.Equal("c*,gone.txt,a", Order(Mru));
             Assert.Throws<FileNotFoundException>(() => Mru.OpenRecentFile("gone.txt"));
             Assert.Equal("c*,a", Order(Mru));
+
+            Mru.AddFilePath("f");
+            Mru.MaxMRULength = 1;
+            Assert.Equal("c*", Order(new RecentFilesManager(this, "MRU test")));
         }
 
         [Fact]

@@ -53,11 +53,12 @@ namespace ZENVAREL.Persistence
                     hKey.SetValue(strNumber, File.Pinned ? "y" : string.Empty);
                     ++ii;
                 }
-                // Path values from Count up to the limit are deleted so a shorter list does not
-                // reload stale paths. With 3 files and a limit of 10, MRUFile3 to MRUFile9 are
-                // removed. Leftover MRUPinned values are harmless because loading skips any index
-                // whose path is empty.
-                for (; ii < m_MaxNumberOfFiles; ii++)
+                // Path values from Count up to the limit, and at least up to the 10 that loading
+                // reads, are deleted so a shorter list or a lowered limit does not reload stale
+                // paths. With 3 files and a limit of 10, MRUFile3 to MRUFile9 are removed.
+                // Leftover MRUPinned values are harmless because loading skips any index whose
+                // path is empty.
+                for (; ii < Math.Max(m_MaxNumberOfFiles, 10); ii++)
                 {
                     string strPath = string.Format("{0}{1}", c_strRegistryPathEntry, ii);
                     hKey.DeleteValue(strPath, false);
