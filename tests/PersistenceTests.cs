@@ -142,6 +142,8 @@ namespace Tests
                 Assert.Equal("kept", Copied.GetValue("name"));
                 Assert.Equal("%HOME%/x", Copied.GetValue("home", null, RegistryValueOptions.DoNotExpandEnvironmentNames));
                 Assert.Equal(RegistryValueKind.ExpandString, Copied.GetValueKind("home"));
+                Assert.True(Storage.Copy(Copied, Target, null));
+                Assert.Equal("kept", Target.GetValue("name"));
             }
 
             Assert.Null(Storage.MachineAppDataRegistry(false));

@@ -123,6 +123,8 @@ namespace ZENVAREL.Persistence
       {
          // True only if at least one value was written.
          bool ret = false;
+         // A null sub-key names the keys themselves, which an empty sub-key name opens.
+         strSubKey = strSubKey ?? string.Empty;
 
          using ( RegistryKey rkOldSub = rkOld.OpenSubKey( strSubKey ) )
          {
