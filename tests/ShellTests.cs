@@ -93,6 +93,17 @@ namespace Tests
             File.SetLastWriteTime(strPath, dtNew.AddMinutes(1));
             Thread.Sleep(1200);
             Assert.Equal(nSeen, Seen.Count);
+
+            string strLater = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName(), "later.txt");
+            var Later = new List<DateTime>();
+            using (var LaterWatcher = new FileWatcher(strLater))
+            {
+                LaterWatcher.ModifiedTimeChanged += (s, e) => { lock (Later) Later.Add(e.Modified); };
+                Directory.CreateDirectory(Path.GetDirectoryName(strLater));
+                File.WriteAllText(strLater, "");
+                File.SetLastWriteTime(strLater, dtNew);
+                Assert.True(Helpers.WaitFor(() => { lock (Later) return Later.Contains(dtNew); }));
+            }
         }
 
         private static string ShowUrlAndCopy(Uri uri)

@@ -71,20 +71,22 @@ namespace ZENVAREL.Shell
 
 					try
 					{
-						// The path is already stored when both sources are stopped here; if the
-						// watcher rejects it with an ArgumentException, they stay stopped.
+						// The path is already stored when both sources are stopped here; polling
+						// restarts first, so if the watcher rejects the path with an
+						// ArgumentException (a bare file name, or a folder that does not exist
+						// yet), polling still reports changes and only the watcher stays stopped.
 						m_WatchTimer.Enabled = false;
 
 						m_Watcher.EnableRaisingEvents = false;
 						// An empty or null path leaves both sources stopped.
 						if ( !string.IsNullOrEmpty(m_strFilePath) )
 						{
+							m_WatchTimer.Enabled = true;
+
 							string strDrive = Path.GetPathRoot( m_strFilePath );
 							string strDir   = Path.GetDirectoryName( m_strFilePath );
 							m_Watcher.Path   = Path.Combine( strDrive, strDir );
 							m_Watcher.Filter = Path.GetFileName( m_strFilePath );
-
-							m_WatchTimer.Enabled = true;
 
 							m_Watcher.EnableRaisingEvents = true;
 						}
