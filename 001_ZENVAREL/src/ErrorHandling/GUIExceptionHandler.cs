@@ -397,6 +397,33 @@ namespace ZENVAREL.ErrorHandling
 
         public void Report(Exception ex, bool bForceReportToUser)
         {
+            TaskScheduler scheduler;
+            lock (m_oLock)
+            {
+                scheduler = m_UIThreadScheduler;
+            }
+
+            // When a UI scheduler was captured and the caller is on another scheduler, the
+            // exception is only posted to be reported on the UI scheduler, unless
+            // m_evtReportingCrash shows ReportBug is in progress. On the UI scheduler, or before
+            // InitTaskHandler has run, it is reported here, once.
+            if (scheduler != null && TaskScheduler.Current.Id != scheduler.Id)
+            {
+                try
+                {
+                    if (!m_evtReportingCrash.WaitOne(0))
+                    {
+                        // If the mutex was signalled then we're already reporting a crash, let it take care of presenting itself to the UI
+                        Task.Factory.StartNew(() => Report(ex, bForceReportToUser), CancellationToken.None, TaskCreationOptions.PreferFairness, scheduler);
+                    }
+                }
+                catch (Exception exTasking)
+                {
+                    NLog.LogManager.GetCurrentClassLogger().Error(exTasking, "Failed to thunk to UI thread");
+                }
+                return;
+            }
+
             if (ex is AggregateException ae)
             {
                 ReportAggregateException(ae);
@@ -411,36 +438,6 @@ namespace ZENVAREL.ErrorHandling
                 {
                     ReportBugExceptions(ex);
                 }
-            }
-
-            TaskScheduler scheduler;
-            lock (m_oLock)
-            {
-                scheduler = m_UIThreadScheduler;
-            }
-
-            // When a UI scheduler was captured and the caller is on another scheduler, the
-            // exception is reported once here and posted again to run ReportException on the UI
-            // scheduler, unless m_evtReportingCrash shows ReportBug is in progress. On the UI
-            // scheduler, or before InitTaskHandler has run, it is reported again directly instead.
-            if (scheduler != null && TaskScheduler.Current.Id != scheduler.Id)
-            {
-                try
-                {
-                    if (!m_evtReportingCrash.WaitOne(0))
-                    {
-                        // If the mutex was signalled then we're already reporting a crash, let it take care of presenting itself to the UI
-                        Task.Factory.StartNew(() => ReportException(ex), CancellationToken.None, TaskCreationOptions.PreferFairness, scheduler);
-                    }
-                }
-                catch (Exception exTasking)
-                {
-                    NLog.LogManager.GetCurrentClassLogger().Error(exTasking, "Failed to thunk to UI thread");
-                }
-            }
-            else
-            {
-                ReportException(ex);
             }
         }
 
