@@ -27,6 +27,7 @@ namespace ZENVAREL.Shell
 		/// time read for a set path is reported.
 		/// </summary>
 		private DateTime		m_dtLastModified;
+		private readonly object	m_oCheckLock = new object();
 
 		public FileWatcher ()
 		{
@@ -123,6 +124,9 @@ namespace ZENVAREL.Shell
 
 		private void CheckFileTime( bool bPolling )
 		{
+			// The timer and the watcher check one at a time, so a change they both see is raised
+			// once.
+			System.Threading.Monitor.Enter( m_oCheckLock );
 			try
 			{
 				if ( !string.IsNullOrEmpty(WatchedFilePath) )
@@ -149,6 +153,10 @@ namespace ZENVAREL.Shell
 			}
 			catch ( NotSupportedException )
 			{
+			}
+			finally
+			{
+				System.Threading.Monitor.Exit( m_oCheckLock );
 			}
 		}
 
