@@ -86,6 +86,7 @@ namespace ZENVAREL.Shell
 				};
 				proc.StartInfo = psi;
 				proc.Start();
+				proc.Dispose();
 			}
 			catch ( Exception exc )
 			{

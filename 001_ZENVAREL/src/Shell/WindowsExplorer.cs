@@ -79,6 +79,7 @@ namespace ZENVAREL.Shell
 					};
 					proc.StartInfo = psi;
 					proc.Start();
+					proc.Dispose();
 				}
 			}
 			catch ( Exception )
