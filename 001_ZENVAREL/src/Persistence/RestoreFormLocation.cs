@@ -10,7 +10,7 @@ namespace ZENVAREL.Persistence
     /// Component to allow a form to restore its state between times it opens.
     /// </summary>
     [Designer(typeof(RestoreFormLocationDesigner))]
-    [ProvideProperty("Name", typeof(string))]
+    [ProvideProperty("Name", typeof(Form))]
     public class RestoreFormLocation : Component, IExtenderProvider
     {
         private Form m_ParentForm;
@@ -32,12 +32,12 @@ namespace ZENVAREL.Persistence
 
         public string Name { get; set; }
 
-        public string GetName()
+        public string GetName(Form frm)
         {
             return Name;
         }
 
-        public void SetName(string strNewName)
+        public void SetName(Form frm, string strNewName)
         {
             Name = strNewName;
         }
@@ -63,7 +63,7 @@ namespace ZENVAREL.Persistence
                 {
                     Form frm = value as Form;
                     if (frm == null)
-                        throw new ArgumentException(@"value", @"Must be a form");
+                        throw new ArgumentException(@"Must be a form", @"value");
 
                     if (!DesignMode && m_ParentForm != null)
                     {
@@ -92,11 +92,12 @@ namespace ZENVAREL.Persistence
                     using (var RegKey = Storage.UserAppDataRegistry(false).CreateSubKey(@"FormPositions\" + Name))
                     {
                         // Written as DWORD so that ParentForm_Load can unbox each value straight
-                        // to int.
-                        RegKey.SetValue("left", m_ParentForm.Left, Microsoft.Win32.RegistryValueKind.DWord);
-                        RegKey.SetValue("top", m_ParentForm.Top, Microsoft.Win32.RegistryValueKind.DWord);
-                        RegKey.SetValue("width", m_ParentForm.Width, Microsoft.Win32.RegistryValueKind.DWord);
-                        RegKey.SetValue("height", m_ParentForm.Height, Microsoft.Win32.RegistryValueKind.DWord);
+                        // to int. A maximized or minimized form saves its normal bounds.
+                        var Bounds = m_ParentForm.WindowState == FormWindowState.Normal ? m_ParentForm.Bounds : m_ParentForm.RestoreBounds;
+                        RegKey.SetValue("left", Bounds.Left, Microsoft.Win32.RegistryValueKind.DWord);
+                        RegKey.SetValue("top", Bounds.Top, Microsoft.Win32.RegistryValueKind.DWord);
+                        RegKey.SetValue("width", Bounds.Width, Microsoft.Win32.RegistryValueKind.DWord);
+                        RegKey.SetValue("height", Bounds.Height, Microsoft.Win32.RegistryValueKind.DWord);
                         RegKey.SetValue("state", m_ParentForm.WindowState, Microsoft.Win32.RegistryValueKind.DWord);
                     }
                 }
