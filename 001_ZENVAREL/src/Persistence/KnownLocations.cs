@@ -44,7 +44,7 @@ namespace ZENVAREL.Persistence
       {
          string strLocalApplicationData = Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData );
          string strCompanyName = Application.CompanyName;
-         string strPath = string.Format( CultureInfo.CurrentCulture, "{0}\\{1}\\{2}", strLocalApplicationData, strCompanyName, DataPath() );
+         string strPath = Path.Combine( strLocalApplicationData, strCompanyName, DataPath() );
          // Created on first use so callers can write into the folder without checking it exists.
          if ( !Directory.Exists( strPath ) )
             Directory.CreateDirectory( strPath );
@@ -73,7 +73,7 @@ namespace ZENVAREL.Persistence
          string strApplicationData = Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData );
          string strCompanyName = Application.CompanyName;
 
-         strDataDirectory = string.Format( CultureInfo.CurrentCulture, "{0}\\{1}\\{2}", strApplicationData, strCompanyName, DataPath() );
+         strDataDirectory = Path.Combine( strApplicationData, strCompanyName, DataPath() );
          if ( !Directory.Exists( strDataDirectory ) )
             Directory.CreateDirectory( strDataDirectory );
 

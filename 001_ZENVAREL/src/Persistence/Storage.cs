@@ -53,7 +53,7 @@ namespace ZENVAREL.Persistence
       {
          string strLocalApplicationData = Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData );
          string strCompanyName = Application.CompanyName;
-         string strPath = string.Format( CultureInfo.CurrentCulture, "{0}\\{1}\\{2}", strLocalApplicationData, strCompanyName, DataPath() );
+         string strPath = Path.Combine( strLocalApplicationData, strCompanyName, DataPath() );
          if ( !Directory.Exists( strPath ) )
             Directory.CreateDirectory( strPath );
 
@@ -80,7 +80,7 @@ namespace ZENVAREL.Persistence
          string strApplicationData = Environment.GetFolderPath( Environment.SpecialFolder.ApplicationData );
          string strCompanyName = Application.CompanyName;
 
-         string strPath = string.Format( CultureInfo.CurrentCulture, "{0}\\{1}\\{2}", strApplicationData, strCompanyName, DataPath() );
+         string strPath = Path.Combine( strApplicationData, strCompanyName, DataPath() );
          if ( !Directory.Exists( strPath ) )
             Directory.CreateDirectory( strPath );
 
