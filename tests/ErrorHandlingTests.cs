@@ -38,11 +38,14 @@ namespace Tests
             public Uri Server;
             public readonly List<ErrorReportDetails> Reports = new List<ErrorReportDetails>();
             public Control Owner;
+            private bool m_bDone;
 
             public Poster()
             {
-                m_Client.UploadProgressChanged += (s, e) => Owner.BeginInvoke(ProgressChanged, this, e);
-                m_Client.UploadDataCompleted += (s, e) => Owner.BeginInvoke(UploadCompleted, this, e);
+                // WebClient posts its events to the pool in no fixed order, so progress that
+                // reaches the owner after completion is dropped.
+                m_Client.UploadProgressChanged += (s, e) => Owner.BeginInvoke((Action)(() => { if (!m_bDone) ProgressChanged?.Invoke(this, e); }));
+                m_Client.UploadDataCompleted += (s, e) => Owner.BeginInvoke((Action)(() => { m_bDone = true; UploadCompleted?.Invoke(this, e); }));
             }
 
             public event UploadProgressChangedEventHandler ProgressChanged;
@@ -53,6 +56,7 @@ namespace Tests
             public void Begin(ErrorReportDetails Report)
             {
                 Reports.Add(Report);
+                m_bDone = false;
                 // Started from the pool, WebClient raises its events there rather than through
                 // the test thread's synchronization context.
                 if (Server != null)
