@@ -118,6 +118,8 @@ namespace Tests
                 frm.Controls.OfType<Button>().Single(x => x.Text == "Copy").PerformClick();
                 frm.Close();
             }));
+            // The dialog's own thread disposes it; until then it still counts as open and visible.
+            Assert.True(Helpers.WaitFor(() => frm.IsDisposed));
             Assert.Equal(strShown, Clipboard.GetText());
             return strShown;
         }
