@@ -22,7 +22,7 @@ namespace ZENVAREL.Persistence
             m_fnOpenFile = fnOpenFile ?? throw new ArgumentNullException( nameof(fnOpenFile));
             m_RecentFiles = new List<RecentFile>();
             m_MaxDisplayLength = 40;
-            m_MaxNumberOfFiles = 10;
+            m_MaxNumberOfFiles = c_nDefaultMaxNumberOfFiles;
             m_strRegistryKey = strRegistryKey ?? c_strDefaultRegistryKey;
             // Loading happens here, so Files is filled before any UI is attached. It always uses
             // the default limit of 10, because MaxMRULength can only be changed after
@@ -53,12 +53,12 @@ namespace ZENVAREL.Persistence
                     hKey.SetValue(strNumber, File.Pinned ? "y" : string.Empty);
                     ++ii;
                 }
-                // Path values from Count up to the limit, and at least up to the 10 that loading
-                // reads, are deleted so a shorter list or a lowered limit does not reload stale
-                // paths. With 3 files and a limit of 10, MRUFile3 to MRUFile9 are removed.
-                // Leftover MRUPinned values are harmless because loading skips any index whose
-                // path is empty.
-                for (; ii < Math.Max(m_MaxNumberOfFiles, 10); ii++)
+                // Path values from Count up to the limit, and at least up to the default limit
+                // that loading reads, are deleted so a shorter list or a lowered limit does not
+                // reload stale paths. With 3 files and a limit of 10, MRUFile3 to MRUFile9 are
+                // removed. Leftover MRUPinned values are harmless because loading skips any index
+                // whose path is empty.
+                for (; ii < Math.Max(m_MaxNumberOfFiles, c_nDefaultMaxNumberOfFiles); ii++)
                 {
                     string strPath = string.Format("{0}{1}", c_strRegistryPathEntry, ii);
                     hKey.DeleteValue(strPath, false);
@@ -511,6 +511,7 @@ namespace ZENVAREL.Persistence
         private const string c_strRegistryPathEntry = "MRUFile";
         private const string c_strRegistryPinnedEntry = "MRUPinned";
         private const string c_strDefaultRegistryKey = "Recent files";
+        private const int c_nDefaultMaxNumberOfFiles = 10;
         private readonly string m_strRegistryKey;
         #endregion
 
