@@ -95,7 +95,7 @@ namespace ZENVAREL.ErrorHandling
             m_Logger.Info($"Start time [UTC]: {DateTime.UtcNow}");
         }
 
-        // Unhled Errors of these types are reported in a favourable way to the user
+        // Unhandled errors of these types are reported in a favourable way to the user
         //
         private void RegisterDefaultUserErrors()
         {
@@ -384,11 +384,11 @@ namespace ZENVAREL.ErrorHandling
         {
             var UserErrors = new List<Exception>();
             var BugCollection = new List<Exception>();
-            var GoldPlatedEx = ex.Flatten();
+            var Flattened = ex.Flatten();
 
             lock (m_oReportAsErrorLock)
             {
-                foreach (var Sub in GoldPlatedEx.InnerExceptions)
+                foreach (var Sub in Flattened.InnerExceptions)
                 {
                     // A null inner exception is classified as a bug.
                     if (ShouldReportExceptionAsUserError(Sub?.GetType(), m_ReportAsError))
