@@ -15,7 +15,7 @@ namespace ZENVAREL.ErrorHandling
         private readonly ErrorReportDetails m_Report;
         private bool m_bSucceeded = false;
         private bool m_bComplete = false;
-        private readonly Uri m_uriHistoryPoster;
+        private readonly Uri m_uriHistoryPage;
 
         public frmSendReport(IBugReportingEngine Poster, ErrorReportDetails Report)
         {
@@ -31,10 +31,10 @@ namespace ZENVAREL.ErrorHandling
 
             lblVersion.Text = $"Current version: {Application.ProductVersion}";
             var dests = Services.AppServices.GetRequiredService<Persistence.IWebDestinations>();
-            m_uriHistoryPoster = dests.VersionHistoryPage;
+            m_uriHistoryPage = dests.VersionHistoryPage;
             // The link is hidden when no history page is configured, so the click handler never
             // receives a null address.
-            llCheckForUpdates.Visible = m_uriHistoryPoster != null;
+            llCheckForUpdates.Visible = m_uriHistoryPage != null;
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace ZENVAREL.ErrorHandling
 
         private void llCheckForUpdates_LinkClicked(object sender, LinkLabelLinkClickedEventArgs e)
         {
-            Shell.WebBrowser.ShowUrl(m_uriHistoryPoster, "SendBugReport");
+            Shell.WebBrowser.ShowUrl(m_uriHistoryPage, "SendBugReport");
         }
     }
 }
