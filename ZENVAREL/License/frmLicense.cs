@@ -29,9 +29,7 @@ namespace ZENVAREL.License
         {
             InitializeComponent();
 
-			#pragma warning disable CS0618 // Type or member is obsolete
             FormExtensions.ApplyDefaultIcon(this);
-			#pragma warning restore CS0618 // Type or member is obsolete
 
 			// Attempt to load the license first
 			string strLicense = Path.Combine(Application.StartupPath, "License Agreement.rtf");
