@@ -297,7 +297,7 @@ namespace ZENVAREL.Persistence
                 tsb.DropDownItems.Add(tsb2);
             }
 
-            tsb2 = AddEditItem(tsb);
+            AddEditItem(tsb);
         }
 
         private ToolStripButton AddEditItem(ToolStripSplitButton MenuItemButton, int nLocation = -1)
@@ -323,7 +323,7 @@ namespace ZENVAREL.Persistence
         private void RecentItem_Click(object sender, EventArgs e)
         {
             var tsb = sender as ToolStripItem;
-            if (!(sender is ToolStripItem))
+            if (tsb == null)
                 throw new ArgumentOutOfRangeException(nameof(sender));
             if (tsb.Tag == null)
                 throw new ArgumentOutOfRangeException("Item.tag");

@@ -67,7 +67,7 @@ namespace ZENVAREL.Persistence
 
                     if (!DesignMode && m_ParentForm != null)
                     {
-                        m_ParentForm.Load -= ParentForm_Load; ;
+                        m_ParentForm.Load -= ParentForm_Load;
                         m_ParentForm.FormClosed -= ParentForm_Closed;
                     }
 
