@@ -60,7 +60,7 @@ namespace ZENVAREL.Shell
 				}
 			}
 
-			if ( frm == null  &  Application.OpenForms.Count > 0 )
+			if ( frm == null && Application.OpenForms.Count > 0 )
 				frm = Application.OpenForms[0];
 
 			return frm;

@@ -11,7 +11,7 @@ using System.ComponentModel;
 namespace ZENVAREL.Shell
 {
 	/// <summary>
-	/// The code handling links when the SHell doesn't return an error
+	/// Shows a link that the shell could not open, so it can be copied
 	/// </summary>
 	public class frmShowUrlError : Form
 	{
@@ -44,7 +44,7 @@ namespace ZENVAREL.Shell
 		{
 			// Components are disposed only on an explicit dispose; a finalizer call reaches only
 			// the base class.
-			if ( disposing  &  components != null )
+			if ( disposing && components != null )
 				components.Dispose();
 
 			base.Dispose( disposing );
