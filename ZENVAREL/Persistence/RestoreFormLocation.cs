@@ -134,7 +134,7 @@ namespace ZENVAREL.Persistence
                             if (Display != null)
                             {
                                 // if the caption intersects (only from within!) the work area update the
-                                // form's location.  Angular or vertical intersections are ignoried since
+                                // form's location.  Angular or vertical intersections are ignored since
                                 // those imply that the work area has changed but then the form is likely to be off the screen
                                 // and the set doesn't work anyway.
                                 if (Display.WorkingArea.IntersectsWith(CaptionRectangle))

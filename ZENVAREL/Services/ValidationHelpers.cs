@@ -18,7 +18,7 @@ namespace ZENVAREL.Services
 		/// <summary>
 		/// Validates mail address using a simple text pattern
 		/// </summary>
-		/// <param name="ep">An ErrotProvider to indicate errors, may be null.</param>
+		/// <param name="ep">An ErrorProvider to indicate errors, may be null.</param>
 		public static bool IsValidEmail (TextBox txt, ErrorProvider ep = null)
 		{
 			try
@@ -69,7 +69,7 @@ namespace ZENVAREL.Services
 			// by commas; text of only spaces passes.
 			char[] arrInvalid = new[] {'[', ']', '<', '>', '?', '&', '%', '@', '*'};
 
-			//make sure that non of the invalid character is present
+			//make sure that none of the invalid characters is present
 			if ( strPerson.IndexOfAny( arrInvalid ) >= 0 )
 			{
 				if ( ep != null )
