@@ -222,8 +222,7 @@ namespace ZENVAREL.Persistence
         {
             System.Uri uri ;
 
-            bool bOK = System.Uri.TryCreate (strUri, System.UriKind.Absolute, out uri);
-            if ( bOK )
+            if ( System.Uri.TryCreate (strUri, System.UriKind.Absolute, out uri) )
                 return uri;
 
             return null;

@@ -89,7 +89,6 @@ namespace ZENVAREL.Shell
                         yield return Dest.Name;
                     }
                 }
-                yield break;
             }
         }
 
@@ -108,7 +107,7 @@ namespace ZENVAREL.Shell
             if (m_CustomDestinations.TryGetValue(strName, out uriDestination))
                 return uriDestination;
             var prop = GetType().GetProperties(BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty).FirstOrDefault(x => string.Equals(x.Name, strName, StringComparison.Ordinal) && x.PropertyType == typeof(Uri));
-            if (prop != default(PropertyInfo))
+            if (prop != null)
                 return prop.GetValue(this) as Uri;
             return null;
         }
